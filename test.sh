@@ -1,18 +1,18 @@
 #!/usr/bin/env bash
-# Runs the program under Mono in scratch copies of the build folder and checks what each run
-# leaves there: with ProgramFiles=pf, the INI pf\… and the log C:\….
+# Runs scratch copies of the build folder $b under Mono from another folder $d and checks what
+# each run leaves there: with ProgramFiles=pf, the INI pf\… and the log C:\….
 cd "$(dirname "$0")" || exit 2
 dotnet build src -nologo -v q || exit 1
 cc -shared -fPIC -o stubs/libkernel32.so stubs/kernel32.c || exit 1
 pass=0 fail=0
 
-scratch() { d=$(mktemp -d) && cp src/bin/Debug/net48/* "$d"; }
-run() { (cd "$d" && ProgramFiles=pf LD_PRELOAD="$OLDPWD/stubs/libkernel32.so" mono LMIniManager.exe); rc=$?; }
+scratch() { b=$(mktemp -d) && d=$(mktemp -d) && cp src/bin/Debug/net48/* "$b"; }
+run() { (cd "$d" && ProgramFiles=pf LD_PRELOAD="$OLDPWD/stubs/libkernel32.so" mono "$b"/LMIniManager.exe); rc=$?; }
 check() {
   if eval "$2"; then pass=$((pass + 1)); else fail=$((fail + 1)); echo "FAILED: $1"; fi
 }
 
-scratch && rm "$d"/*.ini && run
+scratch && rm "$b"/*.ini && run
 check "a missing bundled INI is logged" '[ $rc = 0 ] && ! [ -e "$d"/pf* ] &&
   grep -q "Copy Excption" "$d"/C:* && grep -q "Could not find file" "$d"/C:* && grep -q Ended "$d"/C:*'
 

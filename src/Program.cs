@@ -39,10 +39,9 @@ namespace LMIniManager {
             if (!File.Exists(HaspIniPath)) {
                 sw.WriteLine("Hasp INI File is Not Exist! Copy Hasp INI File...");
                 try {
-                    // The source path is relative, so the bundled hasplm.ini is looked up in the
-                    // current working directory, not the executable's folder. Copy does not
+                    // The bundled hasplm.ini is looked up in the executable's folder. Copy does not
                     // overwrite, and any failure lands in the catch and is logged.
-                    File.Copy("hasplm.ini", HaspIniPath);
+                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "hasplm.ini"), HaspIniPath);
                     sw.WriteLine("Hasp INI File Copy Complete...");
                 } catch (Exception ex) {
                     sw.WriteLine("Hasp INI File Copy Excption!!!");
