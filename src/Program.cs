@@ -45,8 +45,8 @@ namespace LMIniManager {
                     sw.WriteLine("Hasp INI File Copy Complete...");
                 } catch (Exception ex) {
                     sw.WriteLine("Hasp INI File Copy Excption!!!");
-                    sw.WriteLine(ex.StackTrace.ToString());
-                    sw.WriteLine(ex.Message.ToString());
+                    sw.WriteLine(ex.StackTrace);
+                    sw.WriteLine(ex.Message);
                 }
             }
             // 파일이 있으면 수정
