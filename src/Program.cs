@@ -26,7 +26,7 @@ namespace LMIniManager {
             WritePrivateProfileString(Section, Key, Value, HaspIniPath);
         }
         public static string IniReadValue(string Section, string Key) {
-            StringBuilder temp = new StringBuilder(2000);		 // 2000
+            StringBuilder temp = new StringBuilder(2000);
             GetPrivateProfileString(Section, Key, "", temp, 2000, HaspIniPath);
             return temp.ToString();
         }
